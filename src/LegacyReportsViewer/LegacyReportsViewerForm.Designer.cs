@@ -72,6 +72,7 @@ namespace LegacyReportsViewer
             this.reportViewer1.ZoomChange += new Microsoft.Reporting.WinForms.ZoomChangedEventHandler(this.reportViewer1_ZoomChange);
             this.reportViewer1.ReportExport += new Microsoft.Reporting.WinForms.ExportEventHandler(this.reportViewer1_ReportExport);
             this.reportViewer1.RenderingComplete += new Microsoft.Reporting.WinForms.RenderingCompleteEventHandler(this.reportViewer1_RenderingComplete);
+            this.reportViewer1.Print += new System.ComponentModel.CancelEventHandler(this.reportViewer1_Print);
             // 
             // toolStrip1
             // 

@@ -205,7 +205,7 @@ namespace LegacyReportsViewer
                     { reportspath = cPPLMain.GetFolderPath(PPLMain.PPLFolder.ApplicationData) + cReportsPath; }
                     string ext = string.Empty;
                     ext = "XLSX";
-                    string[] files = Directory.GetFiles(reportspath, "*." + ext);
+                    string[] files = Array.FindAll(Directory.GetFiles(reportspath), f => f.EndsWith("." + ext, StringComparison.OrdinalIgnoreCase));
                     foreach (string file in files)
                     {
                         string rname = Path.GetFileNameWithoutExtension(file);
@@ -243,7 +243,9 @@ namespace LegacyReportsViewer
                     { reportspath = UserReportsPath(); }
                     else
                     { reportspath = cPPLMain.GetFolderPath(PPLMain.PPLFolder.ApplicationData) + cReportsPath; }
-                    string[] files = Directory.GetFiles(reportspath, "*.RDLC");
+                    // The dialogs write *.rdlc: the extension matches in any case, also where file patterns
+                    // are case-sensitive.
+                    string[] files = Array.FindAll(Directory.GetFiles(reportspath), f => f.EndsWith(".RDLC", StringComparison.OrdinalIgnoreCase));
                     foreach (string file in files)
                     {
                         string rname = Path.GetFileNameWithoutExtension(file);
@@ -1198,7 +1200,7 @@ namespace LegacyReportsViewer
             try
             {
                 string reportspath = UserReportsPath();
-                string[] files = Directory.GetFiles(reportspath, "*."+ext);
+                string[] files = Array.FindAll(Directory.GetFiles(reportspath), f => f.EndsWith("." + ext, StringComparison.OrdinalIgnoreCase));
                 foreach (string file in files)
                 {
                     UpdateRDLC(file);
@@ -1210,7 +1212,7 @@ namespace LegacyReportsViewer
             try
             {
                 string reportspath = cPPLMain.GetFolderPath(PPLMain.PPLFolder.ApplicationData) + cReportsPath;
-                string[] files = Directory.GetFiles(reportspath, "*." + ext);
+                string[] files = Array.FindAll(Directory.GetFiles(reportspath), f => f.EndsWith("." + ext, StringComparison.OrdinalIgnoreCase));
                 foreach (string file in files)
                 {
                     UpdateRDLC(file);
