@@ -81,7 +81,15 @@ namespace PPL_ExcelHelper
                     Part(lZip, "xl/worksheets/sheet1.xml", "<worksheet xmlns=\"" + lMain + "\"><sheetData/></worksheet>");
                 }
             }
-            Process.Start(pPath);
+            // Mono hands no document to the desktop's opener by itself: xdg-open is called there.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                Process.Start("xdg-open", "\"" + pPath + "\"");
+            }
+            else
+            {
+                Process.Start(pPath);
+            }
         }
 
         private static void Part(ZipArchive pZip, string pName, string pXml)
