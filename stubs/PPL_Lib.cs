@@ -87,7 +87,7 @@ namespace PPL_Lib
         public PPLPole cCurrentGroundlineElement;
         public CapacityReport cCapReport;
         public PPL3DView c3DView;
-        public Form cReports = new Form();
+        public Form cReports = new Form { Text = "Reports" };
 
         public PPLMain()
         {

@@ -115,6 +115,8 @@ public class ViewerTests : IDisposable
         {
             File.Delete(lFile);
         }
+        File.WriteAllText(Path.Combine(cUserFolder, "Overview.rdlc"),
+            File.ReadAllText(cInstalled + "PoleSummary.rdlc").Replace("  </Body>", "    <Value>=Parameters!Chart_Overview.Value</Value>\n  </Body>"));
         LegacyReportsViewerForm f = Open(true);
         Assert.True(f.RenderingComplete);
         Assert.Equal(new[] { "Pole", "LoadCases", "Photos" }, f.ReportViewerControl.LocalReport.DataSources.Select(d => d.Name));
@@ -125,7 +127,7 @@ public class ViewerTests : IDisposable
         {
             Assert.Equal(new Size(640, 480), lPhoto.Size);
         }
-        foreach (string lChart in new[] { "SideView", "Stress", "CapacityMeter" })
+        foreach (string lChart in new[] { "SideView", "Stress", "CapacityMeter", "Overview" })
         {
             Assert.True(File.Exists(cTemp + "OCalc_" + lChart + ".png"), lChart);
         }
@@ -351,7 +353,7 @@ public class ViewerTests : IDisposable
 
         try
         {
-            f.ListExcelTokens();
+            Answer(() => f.ListExcelTokens());
         }
         catch (Win32Exception)
         {
@@ -368,13 +370,13 @@ public class ViewerTests : IDisposable
         LegacyReportsViewerForm f = new LegacyReportsViewerForm(cMain, false);
         cForms.Add(f);
         string lPdf = Path.Combine(cUserFolder, "Report.pdf");
-        f.PrintReportToFile("PoleSummary", lPdf);
+        Answer(() => f.PrintReportToFile("PoleSummary", lPdf));
         Assert.Contains("PoleName = Sample Pole 1", File.ReadAllText(lPdf));
         Assert.Throws<KeyNotFoundException>(() => f.PrintReportToFile("Unknown", lPdf));
 
         LegacyReportsViewerForm lNoPole = new LegacyReportsViewerForm(new PPLMain(), false);
         cForms.Add(lNoPole);
-        lNoPole.PrintReportToFile("PoleSummary", lPdf + "2");
+        Answer(() => lNoPole.PrintReportToFile("PoleSummary", lPdf + "2"));
         Assert.False(File.Exists(lPdf + "2"));
     }
 
@@ -385,7 +387,7 @@ public class ViewerTests : IDisposable
         cForms.Add(f);
         MemoryStream lMine = new MemoryStream();
         List<Stream> lStreams = new List<Stream> { lMine };
-        f.PrintReportToStream("PoleSummary", ref lStreams);
+        Answer(() => f.PrintReportToStream("PoleSummary", ref lStreams));
         Assert.Equal(2, lStreams.Count);
         Assert.Equal(0, lMine.Length);
         Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, ((MemoryStream)lStreams[1]).ToArray().Take(4));
@@ -405,35 +407,40 @@ public class ViewerTests : IDisposable
 
     /// <summary>
     /// Runs pAction, answering each dialog that it opens with the next of pAnswers. A dialog beyond
-    /// them is closed and fails the test, so that no test waits on one.
+    /// them, or one left open for five seconds, is closed and fails the test: no test waits on one.
     /// </summary>
     private void Answer(Action pAction, params Action<Form>[] pAnswers)
     {
         Queue<Action<Form>> lAnswers = new Queue<Action<Form>>(pAnswers);
         HashSet<Form> lSeen = new HashSet<Form>();
         string lUnexpected = null;
+        int lWaits = 0;
         using (System.Windows.Forms.Timer lTimer = new System.Windows.Forms.Timer { Interval = 50 })
         {
             lTimer.Tick += delegate
             {
-                Form lDialog = Application.OpenForms.Cast<Form>().FirstOrDefault(d => d.Modal && d.Visible && !lSeen.Contains(d));
+                Form lDialog = Application.OpenForms.Cast<Form>().LastOrDefault(d => d.Modal && d.Visible);
                 if (lDialog == null) return;
-                lSeen.Add(lDialog);
-                cShown.Add(lDialog.Text + ": " + string.Join(" ", AllControls(lDialog).OfType<Label>().Select(l => l.Text)));
-                if (lAnswers.Count > 0)
+                if (lSeen.Add(lDialog))
                 {
-                    lAnswers.Dequeue()(lDialog);
+                    cShown.Add(lDialog.Text + ": " + string.Join(" ", AllControls(lDialog).OfType<Label>().Select(l => l.Text)));
+                    if (lAnswers.Count > 0)
+                    {
+                        lAnswers.Dequeue()(lDialog);
+                        return;
+                    }
                 }
-                else
+                else if (++lWaits < 100)
                 {
-                    lUnexpected = cShown.Last();
-                    lDialog.Close();
+                    return;
                 }
+                lUnexpected = lDialog.Text;
+                lDialog.Close();
             };
             lTimer.Start();
             pAction();
         }
-        Assert.True(lUnexpected == null, string.Join("\n", cShown));
+        Assert.True(lUnexpected == null, "Unanswered: " + lUnexpected + "\n" + string.Join("\n", cShown));
         Assert.Empty(lAnswers);
     }
 
