@@ -170,6 +170,7 @@ namespace Microsoft.Reporting.WinForms
     {
         private TextBox cListing = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Both, WordWrap = false, Dock = DockStyle.Fill };
         private PrintDocument cDocument = new PrintDocument();
+        private List<List<string>> cPrintPages;
         private int cPrintedPages;
         private int cZoomPercent = 100;
 
@@ -186,12 +187,15 @@ namespace Microsoft.Reporting.WinForms
             lTools.Items.Add("Export to PDF...", null, delegate { ExportDialog(); });
             Controls.Add(cListing);
             Controls.Add(lTools);
-            cDocument.BeginPrint += delegate { cPrintedPages = 0; };
+            cDocument.BeginPrint += delegate
+            {
+                cPrintPages = LocalReport.Pages();
+                cPrintedPages = 0;
+            };
             cDocument.PrintPage += (s, e) =>
             {
-                List<List<string>> lPages = LocalReport.Pages();
-                e.Graphics.DrawString(string.Join("\n", lPages[cPrintedPages]), cListing.Font, Brushes.Black, e.MarginBounds.Location);
-                e.HasMorePages = ++cPrintedPages < lPages.Count;
+                e.Graphics.DrawString(string.Join("\n", cPrintPages[cPrintedPages]), cListing.Font, Brushes.Black, e.MarginBounds.Location);
+                e.HasMorePages = ++cPrintedPages < cPrintPages.Count;
             };
         }
 
