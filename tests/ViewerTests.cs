@@ -174,6 +174,8 @@ public class ViewerTests : IDisposable
         string lPath = Path.Combine(cUserFolder, "Old.rdlc");
         File.WriteAllText(lPath, cStale);
         SetValue("Reporting", "SchemaCRC", 1);
+        Open(new PPLMain(), false);
+        Assert.Equal(cStale, File.ReadAllText(lPath));
         Open(false);
         string lUpdated = File.ReadAllText(lPath);
         Assert.Contains("<DataSet Name=\"Photos\">", lUpdated);
@@ -258,8 +260,10 @@ public class ViewerTests : IDisposable
     {
         string lArguments = Path.Combine(cUserFolder, "editor.txt");
         SetValue("Reporting", "RDLCEditor", Editor(lArguments));
-        LegacyReportsViewerForm f = Open(false);
         string lNew = Path.Combine(cUserFolder, "New1.rdlc");
+        Answer(() => Item(Open(new PPLMain(), false), "newReportTemplateToolStripMenuItem").PerformClick(), Choose(lNew));
+        Assert.False(File.Exists(lNew));
+        LegacyReportsViewerForm f = Open(false);
         Answer(() => Item(f, "newReportTemplateToolStripMenuItem").PerformClick(), Choose(lNew));
         string lTemplate = File.ReadAllText(lNew).Replace("\r\n", "\n");
         Assert.Contains("\"PoleLength\">\n      <DataType>Float</DataType>", lTemplate);
@@ -362,6 +366,7 @@ public class ViewerTests : IDisposable
         string[] lTokens = File.ReadAllLines(cTemp + "ExcelTokens.txt");
         Assert.Contains("[PoleName]", lTokens);
         Assert.Contains("[Photos.ImagePath]", lTokens);
+        Open(new PPLMain(), false).ListExcelTokens();
     }
 
     [Fact]
@@ -373,6 +378,11 @@ public class ViewerTests : IDisposable
         Answer(() => f.PrintReportToFile("PoleSummary", lPdf));
         Assert.Contains("PoleName = Sample Pole 1", File.ReadAllText(lPdf));
         Assert.Throws<KeyNotFoundException>(() => f.PrintReportToFile("Unknown", lPdf));
+        string lOther = Path.Combine(cUserFolder, "Other.xml");
+        File.WriteAllText(lOther, File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SamplePole.xml")).Replace("Sample Pole 1", "Sample Pole 2"));
+        cMain.LoadPole(lOther);
+        Answer(() => f.PrintReportToFile("PoleSummary", lPdf));
+        Assert.Contains("PoleName = Sample Pole 2", File.ReadAllText(lPdf));
 
         LegacyReportsViewerForm lNoPole = new LegacyReportsViewerForm(new PPLMain(), false);
         cForms.Add(lNoPole);
@@ -395,10 +405,15 @@ public class ViewerTests : IDisposable
 
     private LegacyReportsViewerForm Open(bool pLoadDefaultReport, params Action<Form>[] pAnswers)
     {
+        return Open(cMain, pLoadDefaultReport, pAnswers);
+    }
+
+    private LegacyReportsViewerForm Open(PPLMain pMain, bool pLoadDefaultReport, params Action<Form>[] pAnswers)
+    {
         LegacyReportsViewerForm f = null;
         Answer(() =>
         {
-            f = new LegacyReportsViewerForm(cMain, pLoadDefaultReport);
+            f = new LegacyReportsViewerForm(pMain, pLoadDefaultReport);
             cForms.Add(f);
             f.Show();
         }, pAnswers);

@@ -25,6 +25,7 @@ namespace LegacyReportsViewer
         private static bool cWarnDuplicates = true;
         private PPLMain cPPLMain;
         private ReportItems cCurrentReportItems;
+        private PoleLoadInfo cReportItemsPoleLoadInfo;
         private bool cLoadDefaultReport;
         private List<Stream> cStreamCollection;
         private bool cRenderingComplete;
@@ -87,6 +88,7 @@ namespace LegacyReportsViewer
                 }
 
                 cCurrentReportItems = new ReportItems(cPPLMain.CurrentPoleLoadInfo, cPPLMain, lRep);
+                cReportItemsPoleLoadInfo = cPPLMain.CurrentPoleLoadInfo;
             }
         }
 
@@ -99,8 +101,9 @@ namespace LegacyReportsViewer
             }
 
             // A ReportItems built without a pole is used only to read the current schema CRC. When
-            // it differs from the CRC stored in the registry, all templates are rewritten and the
-            // new CRC is saved. An absent value reads as 0.
+            // it differs from the CRC stored in the registry and a pole is loaded (its report items
+            // supply the schema), all templates are rewritten and the new CRC is saved. An absent
+            // value reads as 0.
             ReportItems rep = new ReportItems(null, cPPLMain, "CRC");
             int lCRC = rep.cCRC;
             string subkeyname = PPLMain.cRegistryBase + "Reporting";
@@ -109,12 +112,13 @@ namespace LegacyReportsViewer
             if (k == null)
             { k = Registry.CurrentUser.CreateSubKey(subkeyname); }
             int def = 0;
-            // The key is opened again here because a key returned by CreateSubKey above would
-            // otherwise be left unread and unclosed. The value is read from this read-only handle.
+            // The first handle is closed and the key opened again; the value is read from this
+            // read-only handle.
+            k.Close();
             k = Registry.CurrentUser.OpenSubKey(subkeyname);
             int olcrc = System.Convert.ToInt32(k.GetValue(fieldname,def).ToString());
             k.Close();
-            if (olcrc != lCRC)
+            if ((olcrc != lCRC) && (cCurrentReportItems != null))
             {
                 UpdateAllRDLC();
                 k = Registry.CurrentUser.CreateSubKey(subkeyname);
@@ -393,7 +397,11 @@ namespace LegacyReportsViewer
                         StringFormat sf = new StringFormat();
                         sf.Alignment = StringAlignment.Center;
                         SolidBrush redBrush = new SolidBrush(Color.DarkRed);
-                        g.DrawString(pMessage, new System.Drawing.Font("arial", 18, FontStyle.Italic), Brushes.DarkRed, 300, 300, sf);
+                        System.Drawing.Font lFont = new System.Drawing.Font("arial", 18, FontStyle.Italic);
+                        g.DrawString(pMessage, lFont, Brushes.DarkRed, 300, 300, sf);
+                        lFont.Dispose();
+                        redBrush.Dispose();
+                        sf.Dispose();
 
                         try
                         {
@@ -584,9 +592,10 @@ namespace LegacyReportsViewer
 
             this.reportViewer1.LocalReport.DataSources.Clear();
 
-                // Report items are rebuilt only when the pole changed or none exist yet. They are
-                // always built from cPPLMain.CurrentPoleLoadInfo, whatever pPoleLoadInfo is.
-                if ((pPoleLoadInfo != cPPLMain.CurrentPoleLoadInfo)
+                // Report items are rebuilt only when the loaded pole changed since they were built or
+                // none exist yet. They are always built from cPPLMain.CurrentPoleLoadInfo, whatever
+                // pPoleLoadInfo is.
+                if ((cReportItemsPoleLoadInfo != cPPLMain.CurrentPoleLoadInfo)
                     || (cCurrentReportItems == null))
                 {
                     string lRep = cPPLMain.ReportingLoadedPolePath;
@@ -598,6 +607,7 @@ namespace LegacyReportsViewer
                     { }
 
                     cCurrentReportItems = new ReportItems(cPPLMain.CurrentPoleLoadInfo, cPPLMain, lRep);
+                    cReportItemsPoleLoadInfo = cPPLMain.CurrentPoleLoadInfo;
                 }
 
             // Each table becomes a data source named after the table. These names must match the
@@ -933,6 +943,8 @@ namespace LegacyReportsViewer
 
         public void ListExcelTokens()
         {
+            // This needs report items, so a pole must be loaded.
+            if (this.cCurrentReportItems == null) return;
             string outfile = Path.GetTempPath() + "ExcelTokens.txt";
             try
             {
@@ -943,7 +955,6 @@ namespace LegacyReportsViewer
             }
             using (StreamWriter lwrite = new StreamWriter(outfile))
             {
-                // This needs report items, so a pole must be loaded.
                 this.cCurrentReportItems.BuildReportingTokensList(lwrite);
                 lwrite.Close();
             }
@@ -956,7 +967,8 @@ namespace LegacyReportsViewer
             sfd.Filter = "Report Definition (.rdlc)|*.rdlc";
             sfd.Title = "Create Report";
             sfd.InitialDirectory = UserReportsPath();
-            if (sfd.ShowDialog() == DialogResult.OK)
+            // The skeleton is written from the report items, so a pole must be loaded.
+            if ((sfd.ShowDialog() == DialogResult.OK) && (cCurrentReportItems != null))
             {
                 string filepath = sfd.FileName;
                 try
