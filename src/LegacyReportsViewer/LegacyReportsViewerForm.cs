@@ -146,10 +146,10 @@ namespace LegacyReportsViewer
                     k = Registry.CurrentUser.OpenSubKey(subkeyname);
                     if (k != null)
                     {
-                        object ll = k.GetValue(fieldname);
-                        if (ll != null)
+                        object defvalue = k.GetValue(fieldname);
+                        if (defvalue != null)
                         {
-                            string defname = k.GetValue(fieldname).ToString();
+                            string defname = defvalue.ToString();
                             // If the saved default no longer exists, IndexOf returns -1, which
                             // leaves no report selected.
                             reportComboBox.SelectedIndex = reportComboBox.Items.IndexOf(defname);
@@ -207,8 +207,7 @@ namespace LegacyReportsViewer
                     { reportspath = UserReportsPath(); }
                     else
                     { reportspath = cPPLMain.GetFolderPath(PPLMain.PPLFolder.ApplicationData) + cReportsPath; }
-                    string ext = string.Empty;
-                    ext = "XLSX";
+                    string ext = "XLSX";
                     string[] files = Array.FindAll(Directory.GetFiles(reportspath), f => f.EndsWith("." + ext, StringComparison.OrdinalIgnoreCase));
                     foreach (string file in files)
                     {
@@ -396,11 +395,9 @@ namespace LegacyReportsViewer
                         g.FillRectangle(Brushes.WhiteSmoke, 0, 0, 600, 600);
                         StringFormat sf = new StringFormat();
                         sf.Alignment = StringAlignment.Center;
-                        SolidBrush redBrush = new SolidBrush(Color.DarkRed);
                         System.Drawing.Font lFont = new System.Drawing.Font("arial", 18, FontStyle.Italic);
                         g.DrawString(pMessage, lFont, Brushes.DarkRed, 300, 300, sf);
                         lFont.Dispose();
-                        redBrush.Dispose();
                         sf.Dispose();
 
                         try
