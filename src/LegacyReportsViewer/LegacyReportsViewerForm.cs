@@ -505,7 +505,7 @@ namespace LegacyReportsViewer
                                 // The longer side is scaled to 640 pixels and the aspect ratio is
                                 // kept. For example, 3000x2000 gives a scale of 0.2133 and a
                                 // result of 640x426. Smaller images are scaled up.
-                                double lscale = (double)640 / (double)(Math.Max(lw, lh));
+                                double lscale = 640.0 / Math.Max(lw, lh);
                                 lw = (int)(lw * lscale);
                                 lh = (int)(lh * lscale);
                             
